@@ -62,7 +62,7 @@ public class PGGameSparksManager : MonoBehaviour
     {
 		LastTimerValue=15;
         uiManager = FindObjectOfType<UI_Manager>();
-        State = PGManagerState.Init;
+        State = PGManagerState.NoConnectionToGS;
         if (instance == null)
         {
             instance = this;
@@ -76,7 +76,7 @@ public class PGGameSparksManager : MonoBehaviour
 
     public static void ResetState()
     {
-        instance.State = PGManagerState.Init;
+        instance.State = PGManagerState.NoConnectionToGS;
     }
 
     void Start()

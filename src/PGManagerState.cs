@@ -1,0 +1,6 @@
+public enum PGManagerState
+{
+    Init,
+    NoConnectionToGS,
+    GameOver
+}
