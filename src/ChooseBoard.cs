@@ -81,7 +81,6 @@ public class ChooseBoard : MonoBehaviour {
         if(MyPref.getCoins() >= coinVal[currentIndex])
         {
             FindObjectOfType<UI_Manager>().API_Manager.updateGold(-1 * coinVal[currentIndex]);
-            MyPref.setCoins(-1*coinVal[currentIndex]);
             MyPref.setBoardUnlock(currentIndex);
             buy.SetActive(false);
         }

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Threading;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -10,6 +12,47 @@ using Xunit;
 public abstract class SceneTest : IDisposable
 {
     protected readonly string prefs = Path.GetTempFileName();
+    public const string Address = "http://127.0.0.1:5181";
+    public static readonly string Root = FindRoot();
+
+    static string FindRoot()
+    {
+        var d = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(d, "Ludo.csproj"))) d = Path.GetDirectoryName(d.TrimEnd('/'));
+        return d;
+    }
+
+    // The web API's host names reach the server stand-in through the proxy setting, as the README says.
+    static SceneTest()
+    {
+        Environment.SetEnvironmentVariable("http_proxy", Address);
+        Environment.SetEnvironmentVariable("GAMESPARKS_URL", Address);
+    }
+
+    /// <summary>Starts the server stand-in as a process and waits until it answers.</summary>
+    protected static Process StartServer(double matchTimeout = 3)
+    {
+        var server = Process.Start(new ProcessStartInfo("dotnet", $"{Root}/stubs/Server/bin/Debug/net10.0/Server.dll --urls {Address} --data {Root}/stubs/Server/data.json --match-timeout {matchTimeout}") { RedirectStandardOutput = true });
+        using var client = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { UseProxy = false });
+        for (int i = 0; i < 100; i++)
+        {
+            try { client.GetAsync(Address + "/ready.png").Wait(); return server; }
+            catch { Thread.Sleep(100); }
+        }
+        throw new Exception("the server stand-in did not start");
+    }
+
+    /// <summary>Runs frames in real time until the condition holds.</summary>
+    protected static void Until(Func<bool> condition, double seconds = 15)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
+            Engine.Frame(1 / 30f);
+            Thread.Sleep(10);
+        }
+    }
 
     protected SceneTest(string seed = null)
     {
