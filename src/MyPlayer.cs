@@ -225,6 +225,7 @@ public class MyPlayer : MonoBehaviour
         }
         if (isRemote)
         {
+            PGGameSparksManager.Instance.puckRcvd();
             plyer.playerProgress = player_sc.playerHandle.strike;
             return;
         }
@@ -296,12 +297,13 @@ public class MyPlayer : MonoBehaviour
         }
     }
 
-    // The other device moved a piece (packet 125): the same piece makes the same move here.
+    // The other device moved a piece (packet 125): the same piece makes the same move here, and
+    // the move is answered once made; a resent one is answered at once.
     public void onlineSetPuck(string name, int dice, int diceCount, int index, int nextCount, int isHome, int isIn, int roundcomplete, int player_start)
     {
-        PGGameSparksManager.Instance.puckRcvd();
         if (diceCount <= moves)
         {
+            PGGameSparksManager.Instance.puckRcvd();
             return;
         }
         moves = diceCount;

@@ -227,7 +227,7 @@ public class PGGameSparksManager : MonoBehaviour
 		GSRequestData customQuery = new GSRequestData()
 			.AddString("players.participantData.table_id", tableId);
         new MatchmakingRequest()
-        .SetMatchShortCode("LUDO2P")
+        .SetMatchShortCode("LUDO2PL")
         .SetSkill(0)
 			 .SetParticipantData(GSData)
 			  .SetCustomQuery(customQuery)

@@ -128,7 +128,7 @@ public class UI_Manager : MonoBehaviour
             MyPref.addAIGame(mine);
         }
         isOnline = false;
-        isDisconnected = false;
+        hideWaitingdia();
         PGGameSparksManager.Instance.playerReady = false;
     }
 

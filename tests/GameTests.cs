@@ -12,16 +12,9 @@ public class GameTests : SceneTest
     static puck P(string name) => C<puck>(name);
 
     // Seeds Random so that the next roll gives the value, then taps the dice and lets it land.
-    static void Seed(int value)
+    public static void Roll(int value)
     {
-        int seed = 0;
-        while (new System.Random(seed).Next(1, 7) != value) seed++;
-        Random.InitState(seed);
-    }
-
-    static void Roll(int value)
-    {
-        Seed(value);
+        Seed(r => r.Next(1, 7) == value);
         Program.Run(new[] { "tap", "dice" });
         Frames(0.7f);
     }
@@ -136,7 +129,7 @@ public class GameTests : SceneTest
         game.Players[2].pottedCount = 3;
         Place("red1", 66);
         for (int i = 2; i <= 4; i++) O("red" + i).SetActive(false);
-        Seed(3);
+        Seed(r => r.Next(1, 7) == 3);
         Frames(4f);
         Assert.True(O("winner").activeSelf);
         Assert.Equal("Computer won", Text("winnerText"));

@@ -65,6 +65,7 @@ public abstract class SceneTest : IDisposable
     protected void Start()
     {
         Engine.Clear();
+        GameSparks.Api.Messages.MatchFoundMessage.Listener = null;
         Scene.Build();
         Engine.Frame(1 / 30f);
     }
@@ -85,6 +86,14 @@ public abstract class SceneTest : IDisposable
         Console.SetOut(w);
         try { action(); } finally { Console.SetOut(old); }
         return w.ToString();
+    }
+
+    // Seeds Random so that its next draw passes the test.
+    protected static void Seed(Func<System.Random, bool> draw)
+    {
+        int seed = 0;
+        while (!draw(new System.Random(seed))) seed++;
+        UnityEngine.Random.InitState(seed);
     }
 
     protected static void Frames(float seconds, float frame = 1 / 30f)
