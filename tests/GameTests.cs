@@ -12,7 +12,7 @@ public class GameTests : SceneTest
     static puck P(string name) => C<puck>(name);
 
     // Seeds Random so that the next roll gives the value, then taps the dice and lets it land.
-    public static void Roll(int value)
+    static void Roll(int value)
     {
         Seed(r => r.Next(1, 7) == value);
         Program.Run(new[] { "tap", "dice" });

@@ -92,13 +92,11 @@ public class HomeTests : SceneTest
         Assert.Equal(10f / 19.2f, O("background").transform.localScale.y, 3);
         Do("chatOuter hideChat winner", "chat SetActive true", "chatOuter hideChat chat");
         Assert.False(O("chat").activeSelf);
-        Do("UI_Manager botPlay");
-        var dice = O("dice").transform;
-        O("dice").GetComponent<temp_rotation>().enabled = true;
+        Do("UI_Manager botPlay", "tap dice");
+        Assert.True(O("dice").GetComponent<temp_rotation>().enabled);
+        var first = O("dice").transform.rotation.ToString();
         Engine.Frame(0.1f);
-        var first = dice.rotation;
-        Engine.Frame(0.1f);
-        Assert.NotEqual(first.ToString(), dice.rotation.ToString());
+        Assert.NotEqual(first, O("dice").transform.rotation.ToString());
     }
 
     [Fact]
