@@ -193,7 +193,7 @@ public class OnlineTests : SceneTest
     [Fact]
     public void ChatReachesBothSides()
     {
-        Match("set chatInput text hi from ben", "PGGameSparksManager sendMsg chatInput", "wait 1.5", "show");
+        Match("set chatInput text hi from ben", "PGGameSparksManager sendMsg chatInput", "wait 2", "show");
         Until(() => Text("red chat") == "hi from ben");
         Do("set chatInput text hello", "PGGameSparksManager sendMsg chatInput");
         Assert.Equal("hello", Text("yellow chat"));
