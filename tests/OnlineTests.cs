@@ -45,15 +45,6 @@ public class OnlineTests : SceneTest
         Until(() => game.playerProgress == player_sc.playerHandle.thinking);
     }
 
-    static void Place(string name, int node)
-    {
-        var p = P(name);
-        p.isOpen = p.player_start = true;
-        p.previousCount = node;
-        p.isHome = node >= 52;
-        p.transform.position = game.grid.transform.GetChild(0).GetChild(node).position;
-    }
-
     [Fact]
     public void NoInternetShowsNetworkError()
     {

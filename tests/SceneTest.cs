@@ -88,6 +88,16 @@ public abstract class SceneTest : IDisposable
         return w.ToString();
     }
 
+    // Opens a piece and puts it on a node of the first board.
+    protected static void Place(string name, int node)
+    {
+        var p = C<puck>(name);
+        p.isOpen = p.player_start = true;
+        p.previousCount = node;
+        p.isHome = node >= 52;
+        p.transform.position = C<player_sc>("GM").grid.transform.GetChild(0).GetChild(node).position;
+    }
+
     // Seeds Random so that its next draw passes the test.
     protected static void Seed(Func<System.Random, bool> draw)
     {
