@@ -38,6 +38,14 @@ public class OnlineTests : SceneTest
         Until(() => O("GM").activeSelf);
     }
 
+    // Waits until the other client has printed the text and then the closing coins line of that show.
+    void UntilShown(string text) => Until(() =>
+    {
+        var output = other.Output;
+        int at = output.IndexOf(text);
+        return at >= 0 && output.IndexOf("\ncoins ", at) >= 0;
+    });
+
     void RollOnline(int value)
     {
         Seed(r => r.Next(1, 7) == value);
@@ -159,7 +167,7 @@ public class OnlineTests : SceneTest
         Do("tap yellow1");
         Until(() => !P("red1").isOpen && O("dice").transform.position == game.dicePos[2]);
         Assert.Equal(5, P("yellow1").previousCount);
-        Until(() => other.Output.Contains("yellow1 [yellow piece] node 5\n    yellow2 [yellow piece] yard"));
+        UntilShown("yellow1 [yellow piece] node 5\n    yellow2 [yellow piece] yard");
         Assert.Contains("red1 [red piece] yard\n", other.Output);
     }
 
@@ -176,7 +184,7 @@ public class OnlineTests : SceneTest
         Until(() => O("winner").activeSelf);
         Assert.Equal("Asha won", Text("winnerText"));
         Assert.Equal(3500, MyPref.getCoins());
-        Until(() => other.Output.Contains("winnerText \"Asha won\""));
+        UntilShown("winnerText \"Asha won\"");
         Assert.Contains("yellow tray4 [yellow piece]", other.Output);
         Assert.EndsWith("coins 2500\n", other.Output);
     }
@@ -188,7 +196,7 @@ public class OnlineTests : SceneTest
         Until(() => Text("red chat") == "hi from ben");
         Do("set chatInput text hello", "PGGameSparksManager sendMsg chatInput");
         Assert.Equal("hello", Text("yellow chat"));
-        Until(() => other.Output.Contains("yellow chat \"hello\""));
+        UntilShown("yellow chat \"hello\"");
         Assert.Contains("red chat \"hi from ben\"", other.Output);
     }
 
