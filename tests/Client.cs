@@ -30,6 +30,8 @@ public sealed class Client : IDisposable
 
     public string Output { get { lock (output) return output.ToString(); } }
 
+    public void Clear() { lock (output) output.Clear(); }
+
     public void Send(params string[] commands)
     {
         foreach (var c in commands) process.StandardInput.WriteLine(c);

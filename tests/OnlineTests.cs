@@ -28,15 +28,32 @@ public class OnlineTests : SceneTest
     static player_sc game => C<player_sc>("GM");
     static puck P(string name) => C<puck>(name);
 
-    // Both ask for a quick match; the other client then runs its commands.
+    // Both ask for a quick match, this side first; once the other client's game is up, it runs its commands.
     void Match(params string[] then)
     {
+        StartOther();
         Do("PGManager AuthCall");
-        Engine.Run(1);
-        other = new Client(Ben, "PGManager AuthCall", "wait 5");
+        Until(() => log.ToString().Contains("Match strt"));
+        other.Send("PGManager AuthCall");
+        RunOther(() => O("GM").activeSelf && other.Output.Contains("yellow name \"Asha\""));
         other.Send(then);
-        Until(() => O("GM").activeSelf);
     }
+
+    // Starts the other client and waits until it is up: its first show has printed.
+    void StartOther()
+    {
+        other = new Client(Ben, "show");
+        Until(() => other.Output.Contains("\ncoins "), 60);
+    }
+
+    // Runs the other client half a second at a time, showing each, until the condition holds; then forgets its output.
+    void RunOther(Func<bool> condition) => Until(() =>
+    {
+        bool done = condition();
+        other.Clear();
+        if (!done) { other.Send("wait 0.5", "show"); Until(() => other.Output.Contains("\ncoins ")); }
+        return done;
+    });
 
     // Waits until the other client has printed the text and then the closing coins line of that show.
     void UntilShown(string text) => Until(() =>
@@ -124,11 +141,11 @@ public class OnlineTests : SceneTest
     [Fact]
     public void TableMeetsJoiner()
     {
+        StartOther();
         Do("set PGGameSparksManager tableId T1", "set UI_Manager isTable true", "PGManager AuthCall2");
-        Engine.Run(1);
-        other = new Client(Ben, "set PGGameSparksManager tableId T1ABU", "PGManager AuthCall3", "wait 5", "show");
-        Until(() => O("GM").activeSelf);
-        Until(() => other.Output.Contains("yellow name \"Asha\""));
+        Until(() => log.ToString().Contains("authenticated\nT1\n"));
+        other.Send("set PGGameSparksManager tableId T1ABU", "PGManager AuthCall3");
+        RunOther(() => O("GM").activeSelf && other.Output.Contains("yellow name \"Asha\""));
     }
 
     [Fact]
