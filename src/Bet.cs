@@ -21,11 +21,11 @@ public class Bet : MonoBehaviour
 	
 	public void onPlus()
     {
-        if(coinIndex<3)
+        if(coinIndex<4)
         {
             coinIndex++;
         }
-        if (coinIndex == 3)
+        if (coinIndex == 4)
         {
             plus.SetActive(false);
         }

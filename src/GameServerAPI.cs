@@ -123,6 +123,9 @@ public class GameServerAPI : MonoBehaviour
         {
             msg.text = msg.text + "  api error  " + www.error;
             Debug.Log("end error");
+            // The caller gets a failed status, so it takes down its own marker too.
+            results = "{\"status\":\"0\"}";
+            onComplete();
             loading.SetActive(false);
         }
     }

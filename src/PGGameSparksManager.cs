@@ -102,8 +102,8 @@ public class PGGameSparksManager : MonoBehaviour
                 {
                     userId = authResp1.UserId;
                     Debug.Log("authenticated");
-                    _authcallback.Invoke(authResp1);
                 }
+                _authcallback.Invoke(authResp1);
             });
 
                 }
@@ -117,8 +117,8 @@ public class PGGameSparksManager : MonoBehaviour
                 {
                     userId = authResp.UserId;
                     Debug.Log("authenticated");
-                    _authcallback.Invoke(authResp);
                 }
+                _authcallback.Invoke(authResp);
             });
         }
     }
@@ -223,9 +223,9 @@ public class PGGameSparksManager : MonoBehaviour
 
 		Debug.Log(tableId);
 		GSRequestData GSData = new GSRequestData()
-			.AddString("table_id", tableId);
+			.AddString("table_id", tableId+"ABU");
 		GSRequestData customQuery = new GSRequestData()
-			.AddString("players.participantData.table_id", tableId);
+			.AddString("players.participantData.table_id", tableId+"ABU");
         new MatchmakingRequest()
         .SetMatchShortCode("LUDO2PL")
         .SetSkill(0)
@@ -751,6 +751,7 @@ public class PGGameSparksManager : MonoBehaviour
         if (gameSparksRTUnity != null)
         {
             gameSparksRTUnity.Disconnect();
+            Destroy(gameSparksRTUnity);
 
         }
 

@@ -233,16 +233,32 @@ public class PGManager : MonoBehaviour
 
     private void OnAuthentication(GameSparks.Api.Responses.AuthenticationResponse _response)
     {
+        if (AuthFailed(_response))
+            return;
 
         Restart();
     }
     private void OnAuthentication2(GameSparks.Api.Responses.AuthenticationResponse _response)
     {
+        if (AuthFailed(_response))
+            return;
         RestartChallenge();
     }
     private void OnAuthentication3(GameSparks.Api.Responses.AuthenticationResponse _response)
     {
+        if (AuthFailed(_response))
+            return;
         RestartJoin();
+    }
+    // A failed sign-in closes the search and shows the network error; the state still lets AuthCall try again.
+    private bool AuthFailed(GameSparks.Api.Responses.AuthenticationResponse _response)
+    {
+        if (_response.HasErrors)
+        {
+            seeking.SetActive(false);
+            FindObjectOfType<UI_Manager>().NetworkError.SetActive(true);
+        }
+        return _response.HasErrors;
     }
     public bool MatchmakingIsInProcess { get; private set; }
     public bool ChallengeIsInProcess { get; private set; }
@@ -343,6 +359,7 @@ public class PGManager : MonoBehaviour
         Debug.Log("kjhjhjhjh");
         if (MatchmakingIsInProcess)
             return;
+        MatchmakingIsInProcess = true;
 
         StartCoroutine(ScheduleMatchMaking());
 
@@ -359,6 +376,7 @@ public class PGManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        MatchFoundMessage.Listener -= OnMatchFound;
         Screen.sleepTimeout = initialSleepTime;
     }
 

@@ -160,7 +160,7 @@ public class UI_Manager : MonoBehaviour
         GM.SetActive(false);
         playScreen.SetActive(false);
         winner.SetActive(false);
-        waitingDia.SetActive(false);
+        hideWaitingdia();
         homeScreen.SetActive(true);
         isOnline = false;
         isWithAI = false;

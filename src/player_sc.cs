@@ -796,21 +796,21 @@ public class player_sc : MonoBehaviour {
         }
 
 
-		if(UI_Manager.isDisconnected)
+		if(UI_Manager.isDisconnected && uiManager.isOnline)
 		{
 			disconnectTime += Time.deltaTime;
 
-			// After 20 s of continuous disconnect, the remaining peer's seat wins: if peer 1
-			// dropped, seat 2 wins, otherwise seat 0. The timer starts from zero again as soon as
-			// the connection returns.
+			// After 20 s of continuous disconnect in a running online game, the remaining peer's
+			// seat wins: if peer 1 dropped, seat 2 wins, otherwise seat 0. The timer starts from
+			// zero again as soon as the connection returns.
 			if(disconnectTime > 20f)
 			{
 				winner.Add(Players[uiManager.disconnectedPeer == 1? 2 : 0]);
 
 				uiManager.winnerScreen(winner);
 				disconnectTime = 0f;
-                // Setting disconnectedPeer to -1 marks the disconnect as handled. If
-                // isDisconnected stays set, another winner would be added after 20 more seconds.
+                // Setting disconnectedPeer to -1 marks the disconnect as handled. The game is over
+                // (the winner screen clears isOnline), so no other winner is added.
                 uiManager.disconnectedPeer = -1;
 
 			}
@@ -886,7 +886,7 @@ public class player_sc : MonoBehaviour {
 
 
 						                    PGGameSparksManager.Instance.nextTurn(newIndex,arrayOfPiecesPos, PlayerCount);
-					setPlayerVisibility(newIndex); 
+					setPlayerVisibility(newIndex == 1 ? 0 : 2); 
 				}
 
 

@@ -9,8 +9,8 @@ public class HomeTests : SceneTest
     public void BetPanelStepsBetweenLimits()
     {
         Do("Bet onPlus", "Bet onPlus", "Bet onPlus", "Bet onPlus");
-        Assert.Equal("5000", Text("betText"));
-        Assert.Equal("10000", Text("winAmount"));
+        Assert.Equal("10000", Text("betText"));
+        Assert.Equal("20000", Text("winAmount"));
         Assert.False(O("plus").activeSelf);
         Do("Bet onMinus", "Bet onMinus", "Bet onMinus", "Bet onMinus");
         Assert.Equal(500, Bet.coin);

@@ -83,6 +83,17 @@ public class OnlineTests : SceneTest
     }
 
     [Fact]
+    public void FailedSignInClosesSearch()
+    {
+        server.Kill();
+        server.WaitForExit();
+        Do("PGManager AuthCall");
+        Until(() => !O("seeking").activeSelf);
+        Assert.True(O("NetworkError").activeSelf);
+        Assert.DoesNotContain("Match strt", log.ToString());
+    }
+
+    [Fact]
     public void QuickMatchAloneFallsBackToBot()
     {
         Seed(r => r.NextDouble() > 0.6);
@@ -144,7 +155,7 @@ public class OnlineTests : SceneTest
         StartOther();
         Do("set PGGameSparksManager tableId T1", "set UI_Manager isTable true", "PGManager AuthCall2");
         Until(() => log.ToString().Contains("authenticated\nT1\n"));
-        other.Send("set PGGameSparksManager tableId T1ABU", "PGManager AuthCall3");
+        other.Send("set PGGameSparksManager tableId T1", "PGManager AuthCall3");
         RunOther(() => O("GM").activeSelf && other.Output.Contains("yellow name \"Asha\""));
     }
 
@@ -158,6 +169,16 @@ public class OnlineTests : SceneTest
         Assert.True(O("winner").activeSelf);
         Assert.Equal("Asha won", Text("winnerText"));
         Assert.Equal(3500, MyPref.getCoins());
+    }
+
+    [Fact]
+    public void LeavingDroppedGameForgetsTheDrop()
+    {
+        Match("quit");
+        Until(() => O("waiting").activeSelf);
+        Do("UI_Manager yesPlay");
+        Assert.True(O("Home").activeSelf);
+        Assert.False(O("waiting").activeSelf || UI_Manager.isDisconnected);
     }
 
     [Fact]
@@ -204,6 +225,10 @@ public class OnlineTests : SceneTest
         UntilShown("winnerText \"Asha won\"");
         Assert.Contains("yellow tray4 [yellow piece]", other.Output);
         Assert.EndsWith("coins 2500\n", other.Output);
+        other.Send("quit");
+        Until(() => UI_Manager.isDisconnected);
+        Frames(21f, 0.5f);
+        Assert.Equal(3500, MyPref.getCoins());
     }
 
     [Fact]

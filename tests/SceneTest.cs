@@ -65,7 +65,6 @@ public abstract class SceneTest : IDisposable
     protected void Start()
     {
         Engine.Clear();
-        GameSparks.Api.Messages.MatchFoundMessage.Listener = null;
         Scene.Build();
         Engine.Frame(1 / 30f);
     }

@@ -81,4 +81,12 @@ public class WebApiDownTests : SceneTest
         Until(() => !O("loading").activeSelf);
         Assert.Contains("api error", Text("msg"));
     }
+
+    [Fact]
+    public void ProfileWithApiDownEndsLoading()
+    {
+        Do("set Profile playerId 1", "Profile SetActive true", "Profile Init");
+        Until(() => !O("profileLoading").activeSelf);
+        Assert.Equal("-", Text("profileName"));
+    }
 }
