@@ -9,7 +9,7 @@ using Xunit;
 public class OnlineTests : SceneTest
 {
     const string Ben = "{\"coins\":3000,\"playerId\":\"2\",\"name\":\"Ben\"}";
-    readonly Process server = StartServer(2);
+    readonly Process server = StartServer(5);
     readonly StringWriter log = new StringWriter();
     readonly TextWriter stderr = Console.Error;
     Client other;
