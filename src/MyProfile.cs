@@ -37,10 +37,10 @@ public class MyProfile : MonoBehaviour {
 		API_Manager.loading.SetActive(false);
 		load.SetActive (false);
         JSONObject getData = new JSONObject(API_Manager.Results);
-		string response = getData.GetField ("status").ToString ().Replace ("\"", string.Empty);
+		string status = getData.GetField ("status").ToString ().Replace ("\"", string.Empty);
 		JSONObject info = getData.GetField ("info");
 		// On any other status the "-" placeholders stay.
-		if (response == "1") {
+		if (status == "1") {
 			string full_name = info.GetField ("full_name").ToString ().Replace ("\"", string.Empty);
             // Backslashes are removed because JSON may escape '/' as '\/' inside the picture URL.
             string profile_pic = info.GetField ("profile_pic").ToString ().Replace ("\"", string.Empty).Replace("\\",string.Empty);
@@ -67,12 +67,12 @@ public class MyProfile : MonoBehaviour {
             // Unity cannot start a coroutine on an inactive GameObject, so the picture is skipped
             // if the panel was closed before the reply arrived.
             if (gameObject.activeSelf) { 
-				StartCoroutine (isDownloading (profile_pic, newPIc));
+				StartCoroutine (downloadPicture (profile_pic, newPIc));
 			}
 		}
     }
 
-	IEnumerator isDownloading(string url, Image imageToDisplay)
+	IEnumerator downloadPicture(string url, Image imageToDisplay)
 	{
 		WWW www = new WWW (url);  //Create www which will download the image
 		yield return www;           //Wait until the image is downloaded

@@ -13,7 +13,7 @@ using System.Linq;
 using UnityEngine.UI;
 public class PGGameSparksManager : MonoBehaviour
 {
-    public delegate void AuthCallback(AuthenticationResponse _authresp2);
+    public delegate void AuthCallback(AuthenticationResponse _authResp);
     public delegate void RegCallback(RegistrationResponse _authResp);
     UI_Manager uiManager;
     public string tableId = string.Empty;
@@ -97,13 +97,13 @@ public class PGGameSparksManager : MonoBehaviour
                 else
                 {
                     new DeviceAuthenticationRequest()
-            .Send((authResp1) => {
-                if (!authResp1.HasErrors)
+            .Send((deviceAuthResp) => {
+                if (!deviceAuthResp.HasErrors)
                 {
-                    userId = authResp1.UserId;
+                    userId = deviceAuthResp.UserId;
                     Debug.Log("authenticated");
                 }
-                _authcallback.Invoke(authResp1);
+                _authcallback.Invoke(deviceAuthResp);
             });
 
                 }
@@ -140,14 +140,14 @@ public class PGGameSparksManager : MonoBehaviour
         Logss("GSM| MatchMaking Started");
 		Debug.Log("Match strt");
         
-        GSRequestData GSData = new GSRequestData()
+        GSRequestData participantData = new GSRequestData()
             .AddString("table_id", "RANDOMP");
 		GSRequestData customQuery = new GSRequestData()
             .AddString("players.participantData.table_id", "RANDOMP");
         new MatchmakingRequest()
         .SetMatchShortCode("LUDO2PL")
         .SetSkill(0)
-			 .SetParticipantData(GSData)
+			 .SetParticipantData(participantData)
 			  .SetCustomQuery(customQuery)
         .Send((response) => {
             
@@ -179,14 +179,14 @@ public class PGGameSparksManager : MonoBehaviour
         }
 
 		Debug.Log(tableId);
-		GSRequestData GSData = new GSRequestData()
+		GSRequestData participantData = new GSRequestData()
 			.AddString("table_id", tableId+"ABU");
 		GSRequestData customQuery = new GSRequestData()
 			.AddString("players.participantData.table_id", tableId+"ABU");
         new MatchmakingRequest()
         .SetMatchShortCode("LUDO2PL")
         .SetSkill(0)
-			 .SetParticipantData(GSData)
+			 .SetParticipantData(participantData)
 			  .SetCustomQuery(customQuery)
         .Send((response) => {
 
@@ -222,14 +222,14 @@ public class PGGameSparksManager : MonoBehaviour
         }
 
 		Debug.Log(tableId);
-		GSRequestData GSData = new GSRequestData()
+		GSRequestData participantData = new GSRequestData()
 			.AddString("table_id", tableId+"ABU");
 		GSRequestData customQuery = new GSRequestData()
 			.AddString("players.participantData.table_id", tableId+"ABU");
         new MatchmakingRequest()
         .SetMatchShortCode("LUDO2PL")
         .SetSkill(0)
-			 .SetParticipantData(GSData)
+			 .SetParticipantData(participantData)
 			  .SetCustomQuery(customQuery)
         .Send((response) => {
 
@@ -353,8 +353,8 @@ public class PGGameSparksManager : MonoBehaviour
             return list.Find(u => u.id == userId).peerId;
         }
 
-        var list2 = matchFoundMessage.Participants.ToList<MatchFoundMessage._Participant>();
-        return list2.Find(u => u.Id == userId).PeerId.Value;
+        var participants = matchFoundMessage.Participants.ToList<MatchFoundMessage._Participant>();
+        return participants.Find(u => u.Id == userId).PeerId.Value;
     }
 
     public void setColor(string name)
@@ -402,7 +402,7 @@ public class PGGameSparksManager : MonoBehaviour
 
             if (GetRTSession() != null && !isOnce)
             {
-                StartCoroutine(coroutineA(name));
+                StartCoroutine(delayedSetColor(name));
                 isOnce = true;
             }
         }
@@ -412,7 +412,7 @@ public class PGGameSparksManager : MonoBehaviour
         }
     }
 
-    IEnumerator coroutineA(string name)
+    IEnumerator delayedSetColor(string name)
     {
         yield return new WaitForSeconds(1f);
         setColor(name);
@@ -439,7 +439,7 @@ public class PGGameSparksManager : MonoBehaviour
         }
         uiManager.hideChatDia();
     }
-    IEnumerator coroutineB(int dice, string name, int diceCount, int index, int nextCount, bool isHome, bool isIn, bool roundcomplete, bool player_start)
+    IEnumerator delayedSetPuck(int dice, string name, int diceCount, int index, int nextCount, bool isHome, bool isIn, bool roundcomplete, bool player_start)
     {
         yield return new WaitForSeconds(.3f);
         using (RTData data = RTData.Get())
@@ -473,11 +473,11 @@ public class PGGameSparksManager : MonoBehaviour
         }
     }
 
-	public void nextTurn(int perid, Vector3[] puckPos, Vector2 pottedCount)
+	public void nextTurn(int peerId, Vector3[] puckPos, Vector2 pottedCount)
     {
         using (RTData data = RTData.Get())
         {
-            data.SetInt(1, perid);
+            data.SetInt(1, peerId);
             data.SetVector3(2, puckPos[0]);
             data.SetVector3(3, puckPos[1]);
             data.SetVector3(4, puckPos[2]);
@@ -501,16 +501,16 @@ public class PGGameSparksManager : MonoBehaviour
     }
 	
 	
-	public void nextTurn2(int ct, Vector3[] puckpos, Vector2 pottedCount)
+	public void nextTurn2(int peerId, Vector3[] puckPos, Vector2 pottedCount)
     {
         using (RTData data = RTData.Get())
         {
-			currentPeerr=ct;
-            data.SetInt(1, ct);
-			data.SetVector3(2, puckpos[0]);
-            data.SetVector3(3, puckpos[1]);
-            data.SetVector3(4, puckpos[2]);
-            data.SetVector3(5, puckpos[3]);
+			currentPeerr=peerId;
+            data.SetInt(1, peerId);
+			data.SetVector3(2, puckPos[0]);
+            data.SetVector3(3, puckPos[1]);
+            data.SetVector3(4, puckPos[2]);
+            data.SetVector3(5, puckPos[3]);
             data.SetVector2(6, pottedCount);
 			Logss(currentPeerr+"");
 			
@@ -571,7 +571,7 @@ public class PGGameSparksManager : MonoBehaviour
     }
     public void setPuck(int dice, string name, int diceCount, int index, int nextCount, bool isHome, bool isIn, bool roundcomplete, bool player_start)
     {
-        StartCoroutine(coroutineB(dice, name, diceCount, index, nextCount, isHome, isIn, roundcomplete, player_start));
+        StartCoroutine(delayedSetPuck(dice, name, diceCount, index, nextCount, isHome, isIn, roundcomplete, player_start));
     }
 
     private void OnPacketReceived(RTPacket _packet)
@@ -621,25 +621,25 @@ public class PGGameSparksManager : MonoBehaviour
 
                 uiManager.hideOpoNtwrkError();
                 aliveTimer = 0;
-				Vector3[] a=new Vector3[4];
-				a[0]=_packet.Data.GetVector3(2).Value;
-				a[1]=_packet.Data.GetVector3(3).Value;
-				a[2]=_packet.Data.GetVector3(4).Value;
-				a[3]=_packet.Data.GetVector3(5).Value;
+				Vector3[] nextTurnPos=new Vector3[4];
+				nextTurnPos[0]=_packet.Data.GetVector3(2).Value;
+				nextTurnPos[1]=_packet.Data.GetVector3(3).Value;
+				nextTurnPos[2]=_packet.Data.GetVector3(4).Value;
+				nextTurnPos[3]=_packet.Data.GetVector3(5).Value;
                 nextTurn2(_packet.Data.GetInt(1).Value,uiManager.GM.GetComponent<player_sc>().getPuckPos(),uiManager.GM.GetComponent<player_sc>().getPottedCount());
-                uiManager.GM.GetComponent<player_sc>().playeNextTurn(_packet.Data.GetInt(1).Value, a, _packet.Data.GetVector2(6).Value);
+                uiManager.GM.GetComponent<player_sc>().playeNextTurn(_packet.Data.GetInt(1).Value, nextTurnPos, _packet.Data.GetVector2(6).Value);
 
                 break;
             case 130:
                 uiManager.hideOpoNtwrkError();
                 aliveTimer = 0;
-				 Vector3[] a2=new Vector3[4];
-				a2[0]=_packet.Data.GetVector3(2).Value;
-				a2[1]=_packet.Data.GetVector3(3).Value;
-				a2[2]=_packet.Data.GetVector3(4).Value;
-				a2[3]=_packet.Data.GetVector3(5).Value;
+				 Vector3[] myTurnPos=new Vector3[4];
+				myTurnPos[0]=_packet.Data.GetVector3(2).Value;
+				myTurnPos[1]=_packet.Data.GetVector3(3).Value;
+				myTurnPos[2]=_packet.Data.GetVector3(4).Value;
+				myTurnPos[3]=_packet.Data.GetVector3(5).Value;
 				
-                uiManager.GM.GetComponent<player_sc>().setMyTurn(_packet.Data.GetInt(1).Value ,a2 , _packet.Data.GetVector2(6).Value);
+                uiManager.GM.GetComponent<player_sc>().setMyTurn(_packet.Data.GetInt(1).Value ,myTurnPos , _packet.Data.GetVector2(6).Value);
 
                 break;
             case 131:

@@ -49,8 +49,8 @@ public class PGManager : MonoBehaviour
         {
             string data = "{\"data\": \"abc\"}";
 
-            GSRequestData atttr = new GSRequestData(data);
-            new FacebookConnectRequest().SetAccessToken(MyPref.getFBToken()).SetSegments(atttr).Send((authResp) => {
+            GSRequestData segments = new GSRequestData(data);
+            new FacebookConnectRequest().SetAccessToken(MyPref.getFBToken()).SetSegments(segments).Send((authResp) => {
                 if (!authResp.HasErrors)
                 {
                     Debug.Log("herere");
@@ -322,10 +322,10 @@ public class PGManager : MonoBehaviour
     {
         if (url != string.Empty)
         {
-            WWW itemsData = new WWW(url);
-            yield return itemsData;
+            WWW www = new WWW(url);
+            yield return www;
             PGGameSparksManager.Instance.Logss("kk  " + url);
-            profile.sprite = Sprite.Create(itemsData.texture, new Rect(0, 0, itemsData.texture.width, itemsData.texture.height), new Vector2(0, 0));
+            profile.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
         }
     }
 

@@ -13,7 +13,7 @@ public class RTSessionInfo
     }
 
     private string hostURL;
-    private string acccessToken;
+    private string accessToken;
     private int portID;
     private List<RTPlayer> playerList = new List<RTPlayer>();
 
@@ -21,7 +21,7 @@ public class RTSessionInfo
     {
         portID = (int)_message.Port;
         hostURL = _message.Host;
-        acccessToken = _message.AccessToken;
+        accessToken = _message.AccessToken;
         foreach (MatchFoundMessage._Participant p in _message.Participants)
         {
             playerList.Add(new RTPlayer { id = p.Id, peerId = p.PeerId.Value });
@@ -29,7 +29,7 @@ public class RTSessionInfo
     }
 
     public string GetHostURL() { return hostURL; }
-    public string GetAccessToken() { return acccessToken; }
+    public string GetAccessToken() { return accessToken; }
     public int GetPortID() { return portID; }
     public List<RTPlayer> GetPlayerList() { return playerList; }
 }

@@ -199,60 +199,60 @@ public class player_sc : MonoBehaviour {
 																											// would throw here.
 																											Vector3[] arrayOfPiecesPos = new Vector3[4];
 
-																						                    Vector2 PlayerCount = new Vector2(0, 0);
+																						                    Vector2 pottedCount = new Vector2(0, 0);
 
 																						                    MyPlayer player1 = Players[0];
 
 
-																						                    PlayerCount.x = player1.pottedCount;
+																						                    pottedCount.x = player1.pottedCount;
 
 																											for(int j =0 ; j < player1.myPuck1.transform.childCount;j++)
 																											{
-																												puck puckk = player1.myPuck1.transform.GetChild(j).GetComponent<puck>();
+																												puck piece = player1.myPuck1.transform.GetChild(j).GetComponent<puck>();
 
-																												if(puckk.isOpen && puckk.gameObject.activeSelf)
+																												if(piece.isOpen && piece.gameObject.activeSelf)
 																												{
-																													arrayOfPiecesPos[j] = new Vector3(puckk.previousCount,0,0);
+																													arrayOfPiecesPos[j] = new Vector3(piece.previousCount,0,0);
 																												}
 																												else
 																												{
-																													if(!puckk.gameObject.activeSelf)
+																													if(!piece.gameObject.activeSelf)
 																														arrayOfPiecesPos[j] = new Vector3(-2,0,0);
 
 																													// This test runs after the activeSelf test, so a
 																													// piece that is both inactive and not open is sent
 																													// as -1, not -2.
-																													if(!puckk.isOpen)
+																													if(!piece.isOpen)
 																														arrayOfPiecesPos[j] = new Vector3(-1,0,0);
 																												}
 																											}
 
 																											MyPlayer player2 = Players[2];
 
-																						                    PlayerCount.y = player2.pottedCount;
+																						                    pottedCount.y = player2.pottedCount;
 
 																											for(int j =0 ; j < player2.myPuck1.transform.childCount;j++)
 																											{
-																												puck puckk = player2.myPuck1.transform.GetChild(j).GetComponent<puck>();
+																												puck piece = player2.myPuck1.transform.GetChild(j).GetComponent<puck>();
 
-																												if(puckk.isOpen && puckk.gameObject.activeSelf)
+																												if(piece.isOpen && piece.gameObject.activeSelf)
 																												{
 																													// The y pass keeps the x already written for the
 																													// same slot. Both loops share the index j, so slot j
 																													// describes piece j of each player.
-																													arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,puckk.previousCount,0);
+																													arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,piece.previousCount,0);
 																												}
 																												else
 																												{
-																													if(!puckk.gameObject.activeSelf)
+																													if(!piece.gameObject.activeSelf)
 																														arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,-2,0);
 
-																													if(!puckk.isOpen)
+																													if(!piece.isOpen)
 																														arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,-1,0);
 																												}
 																											}
 																											
-																											PGGameSparksManager.Instance.nextTurn(newIndex,arrayOfPiecesPos, PlayerCount);
+																											PGGameSparksManager.Instance.nextTurn(newIndex,arrayOfPiecesPos, pottedCount);
 																											// The timer is left at 0.5 rather than 0, so the
 																											// next resend comes after 0.5 s instead of a full
 																											// second.
@@ -276,55 +276,55 @@ public class player_sc : MonoBehaviour {
 
 																									Vector3[] arrayOfPiecesPos = new Vector3[4];
 
-																					            Vector2 PlayerCount = new Vector2(0, 0);
+																					            Vector2 pottedCount = new Vector2(0, 0);
 
 																					            MyPlayer player1 = Players[0];
 
 
-																					            PlayerCount.x = player1.pottedCount;
+																					            pottedCount.x = player1.pottedCount;
 
 																									for(int j =0 ; j < player1.myPuck1.transform.childCount;j++)
 																									{
-																										puck puckk = player1.myPuck1.transform.GetChild(j).GetComponent<puck>();
+																										puck piece = player1.myPuck1.transform.GetChild(j).GetComponent<puck>();
 
-																										if(puckk.isOpen && puckk.gameObject.activeSelf)
+																										if(piece.isOpen && piece.gameObject.activeSelf)
 																										{
-																											arrayOfPiecesPos[j] = new Vector3(puckk.previousCount,0,0);
+																											arrayOfPiecesPos[j] = new Vector3(piece.previousCount,0,0);
 																										}
 																										else
 																										{
-																											if(!puckk.gameObject.activeSelf)
+																											if(!piece.gameObject.activeSelf)
 																												arrayOfPiecesPos[j] = new Vector3(-2,0,0);
 
-																											if(!puckk.isOpen)
+																											if(!piece.isOpen)
 																												arrayOfPiecesPos[j] = new Vector3(-1,0,0);
 																										}
 																									}
 
 																									MyPlayer player2 = Players[2];
 
-																					            PlayerCount.y = player2.pottedCount;
+																					            pottedCount.y = player2.pottedCount;
 
 																									for(int j =0 ; j < player2.myPuck1.transform.childCount;j++)
 																									{
-																										puck puckk = player2.myPuck1.transform.GetChild(j).GetComponent<puck>();
+																										puck piece = player2.myPuck1.transform.GetChild(j).GetComponent<puck>();
 
-																										if(puckk.isOpen && puckk.gameObject.activeSelf)
+																										if(piece.isOpen && piece.gameObject.activeSelf)
 																										{
-																											arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,puckk.previousCount,0);
+																											arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,piece.previousCount,0);
 																										}
 																										else
 																										{
-																											if(!puckk.gameObject.activeSelf)
+																											if(!piece.gameObject.activeSelf)
 																												arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,-2,0);
 
-																											if(!puckk.isOpen)
+																											if(!piece.isOpen)
 																												arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,-1,0);
 																										}
 																									}
 																									
 
-																									PGGameSparksManager.Instance.nextTurn(newIndex,arrayOfPiecesPos, PlayerCount);
+																									PGGameSparksManager.Instance.nextTurn(newIndex,arrayOfPiecesPos, pottedCount);
 																								}
 
 																							}
@@ -374,17 +374,17 @@ public class player_sc : MonoBehaviour {
     /// </summary>
     public Vector2 getPottedCount()
     {
-		 Vector2 PlayerCount = new Vector2(0, 0);
+		 Vector2 pottedCount = new Vector2(0, 0);
 
 					            MyPlayer player1 = Players[0];
 
 
-					            PlayerCount.x = player1.pottedCount;
+					            pottedCount.x = player1.pottedCount;
 
 			MyPlayer player2 = Players[2];
 
-			PlayerCount.y = player2.pottedCount;
-			return PlayerCount;
+			pottedCount.y = player2.pottedCount;
+			return pottedCount;
 	}
 
 	/// <summary>
@@ -400,18 +400,18 @@ public class player_sc : MonoBehaviour {
 
 											for(int j =0 ; j < player1.myPuck1.transform.childCount;j++)
 											{
-												puck puckk = player1.myPuck1.transform.GetChild(j).GetComponent<puck>();
+												puck piece = player1.myPuck1.transform.GetChild(j).GetComponent<puck>();
 
-												if(puckk.isOpen && puckk.gameObject.activeSelf)
+												if(piece.isOpen && piece.gameObject.activeSelf)
 												{
-													arrayOfPiecesPos[j] = new Vector3(puckk.previousCount,0,0);
+													arrayOfPiecesPos[j] = new Vector3(piece.previousCount,0,0);
 												}
 												else
 												{
-													if(!puckk.gameObject.activeSelf)
+													if(!piece.gameObject.activeSelf)
 														arrayOfPiecesPos[j] = new Vector3(-2,0,0);
 
-													if(!puckk.isOpen)
+													if(!piece.isOpen)
 														arrayOfPiecesPos[j] = new Vector3(-1,0,0);
 												}
 											}
@@ -420,18 +420,18 @@ public class player_sc : MonoBehaviour {
 
 											for(int j =0 ; j < player2.myPuck1.transform.childCount;j++)
 											{
-												puck puckk = player2.myPuck1.transform.GetChild(j).GetComponent<puck>();
+												puck piece = player2.myPuck1.transform.GetChild(j).GetComponent<puck>();
 
-												if(puckk.isOpen && puckk.gameObject.activeSelf)
+												if(piece.isOpen && piece.gameObject.activeSelf)
 												{
-													arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,puckk.previousCount,0);
+													arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,piece.previousCount,0);
 												}
 												else
 												{
-													if(!puckk.gameObject.activeSelf)
+													if(!piece.gameObject.activeSelf)
 														arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,-2,0);
 
-													if(!puckk.isOpen)
+													if(!piece.isOpen)
 														arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,-1,0);
 												}
 											}
@@ -837,55 +837,55 @@ public class player_sc : MonoBehaviour {
 				int newIndex = PGGameSparksManager.Instance.GetMyPeerId() == 1? 2 : 1;
 				Vector3[] arrayOfPiecesPos = new Vector3[4];
 
-						                    Vector2 PlayerCount = new Vector2(0, 0);
+						                    Vector2 pottedCount = new Vector2(0, 0);
 
 						                    MyPlayer player1 = Players[0];
 
 
-						                    PlayerCount.x = player1.pottedCount;
+						                    pottedCount.x = player1.pottedCount;
 
 				for(int j =0 ; j < player1.myPuck1.transform.childCount;j++)
 				{
-					puck puckk = player1.myPuck1.transform.GetChild(j).GetComponent<puck>();
+					puck piece = player1.myPuck1.transform.GetChild(j).GetComponent<puck>();
 
-					if(puckk.isOpen && puckk.gameObject.activeSelf)
+					if(piece.isOpen && piece.gameObject.activeSelf)
 					{
-						arrayOfPiecesPos[j] = new Vector3(puckk.previousCount,0,0);
+						arrayOfPiecesPos[j] = new Vector3(piece.previousCount,0,0);
 					}
 					else
 					{
-						if(!puckk.gameObject.activeSelf)
+						if(!piece.gameObject.activeSelf)
 							arrayOfPiecesPos[j] = new Vector3(-2,0,0);
 
-						if(!puckk.isOpen)
+						if(!piece.isOpen)
 							arrayOfPiecesPos[j] = new Vector3(-1,0,0);
 					}
 				}
 
 						                    MyPlayer player2 = Players[2];
 
-						                    PlayerCount.y = player2.pottedCount;
+						                    pottedCount.y = player2.pottedCount;
 
 											for(int j =0 ; j < player2.myPuck1.transform.childCount;j++)
 											{
-												puck puckk = player2.myPuck1.transform.GetChild(j).GetComponent<puck>();
+												puck piece = player2.myPuck1.transform.GetChild(j).GetComponent<puck>();
 
-												if(puckk.isOpen && puckk.gameObject.activeSelf)
+												if(piece.isOpen && piece.gameObject.activeSelf)
 												{
-													arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,puckk.previousCount,0);
+													arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,piece.previousCount,0);
 												}
 												else
 												{
-													if(!puckk.gameObject.activeSelf)
+													if(!piece.gameObject.activeSelf)
 														arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,-2,0);
 
-													if(!puckk.isOpen)
+													if(!piece.isOpen)
 														arrayOfPiecesPos[j] = new Vector3(arrayOfPiecesPos[j].x,-1,0);
 												}
 											}
 
 
-						                    PGGameSparksManager.Instance.nextTurn(newIndex,arrayOfPiecesPos, PlayerCount);
+						                    PGGameSparksManager.Instance.nextTurn(newIndex,arrayOfPiecesPos, pottedCount);
 					setPlayerVisibility(newIndex == 1 ? 0 : 2); 
 				}
 

@@ -30,7 +30,7 @@ public class puck : MonoBehaviour
     /// Copies of isHome, player_start and roundcomplete taken in INIT, so reset and resetToOriginal
     /// can restore them.
     /// </summary>
-    bool tempIshome, tempisPlayerSTart, tempRoundcomplete;
+    bool savedIsHome, savedPlayerStart, savedRoundcomplete;
     public bool isIn;
     public Vector3 winPos;
     public int count;
@@ -53,10 +53,10 @@ public class puck : MonoBehaviour
         player.openPuckCount--;
         previousCount = startIndex;
         remainingNo = 0;
-        isHome = tempIshome;
-        player_start = tempisPlayerSTart; 
-        roundcomplete = tempRoundcomplete;
-        movetrue = true;
+        isHome = savedIsHome;
+        player_start = savedPlayerStart; 
+        roundcomplete = savedRoundcomplete;
+        canWalk = true;
     }
 
     /// <summary>
@@ -77,9 +77,9 @@ public class puck : MonoBehaviour
         player.openPuckCount = 0;
         previousCount = startIndex;
         remainingNo = 0;
-        isHome = tempIshome;
-        player_start = tempisPlayerSTart;
-        roundcomplete = tempRoundcomplete;
+        isHome = savedIsHome;
+        player_start = savedPlayerStart;
+        roundcomplete = savedRoundcomplete;
         transform.position = previousPos;
         // Empties the tray slot at pottedCount, which Update filled with the player's sprite when
         // the piece was potted.
@@ -117,16 +117,16 @@ public class puck : MonoBehaviour
         }
         // Captured after the board position is applied, so the return walk ends exactly here.
         previousPos = this.transform.position;
-        tempIshome = isHome;
-        tempisPlayerSTart = player_start;
-        tempRoundcomplete = roundcomplete;
+        savedIsHome = isHome;
+        savedPlayerStart = player_start;
+        savedRoundcomplete = roundcomplete;
 
 
 
     }
 
 
-    bool movetrue = true;
+    bool canWalk = true;
     IEnumerator NextMove() {
         yield return new WaitForSeconds(0.02f);
         nextcount--;
@@ -135,7 +135,7 @@ public class puck : MonoBehaviour
             // Square indices wrap from 0 back to 51, so the track holds 52 squares.
             nextcount = 51;
         }
-        movetrue = true;
+        canWalk = true;
     }
 
     public int pottedCount;
@@ -158,13 +158,13 @@ public class puck : MonoBehaviour
         }
         if (isReset == true)
         {
-            // On reaching its own start square it heads straight for previousPos; movetrue stays
+            // On reaching its own start square it heads straight for previousPos; canWalk stays
             // false, so the square-by-square walk stops.
             if (nextcount == startIndex) {
                 this.transform.position = Vector3.MoveTowards(this.transform.position, previousPos, Time.deltaTime * 30);
-                movetrue = false;
+                canWalk = false;
             }
-            if (this.transform.position != player.plyer.grid.transform.GetChild(MyPref.getBoard()).transform.GetChild(startIndex).transform.position&&movetrue)
+            if (this.transform.position != player.plyer.grid.transform.GetChild(MyPref.getBoard()).transform.GetChild(startIndex).transform.position&&canWalk)
             {
                 // Walks backwards one square at a time, at twice the speed of the final approach.
                 this.transform.position = Vector3.MoveTowards(this.transform.position, player.plyer.grid.transform.GetChild(MyPref.getBoard()).transform.GetChild(nextcount).transform.position, Time.deltaTime * 60);
