@@ -22,7 +22,7 @@ public class GameServerAPI : MonoBehaviour
     {
         Debug.Log(results);
     }
-    public WWW POST2(string url, Dictionary<string, int> post, Action onComplete)
+    public WWW POST(string url, Dictionary<string, int> post, Action onComplete)
     {
         WWWForm form = new WWWForm();
         foreach (KeyValuePair<string, int> post_arg in post)
@@ -72,9 +72,9 @@ public class GameServerAPI : MonoBehaviour
         post.Add("player_id", int.Parse(MyPref.getPlayerID()));
         post.Add("gold_amount", gold);
         string url = "http://www.game-server.example/app_data/ludo_game_api_web/api/public/player/update_gold";
-        POST2(url, post, response2);
+        POST(url, post, goldResponse);
     }
-    void response2()
+    void goldResponse()
     {
         coin.text = MyPref.getCoins() + "";
 

@@ -123,7 +123,7 @@ public class PGGameSparksManager : MonoBehaviour
         }
     }
 
-    public void Logss(string s)
+    public void Log(string s)
     {
     }
 
@@ -137,7 +137,7 @@ public class PGGameSparksManager : MonoBehaviour
         {
             gameSparksRTUnity.Disconnect();
         }
-        Logss("GSM| MatchMaking Started");
+        Log("GSM| MatchMaking Started");
 		Debug.Log("Match strt");
         
         GSRequestData participantData = new GSRequestData()
@@ -154,7 +154,7 @@ public class PGGameSparksManager : MonoBehaviour
             if (response.HasErrors)
             {
                 Debug.Log("Match error" + response.Errors.JSON);
-                Logss("GSM| MatchMaking Error \n" + response.Errors.JSON);
+                Log("GSM| MatchMaking Error \n" + response.Errors.JSON);
 
                 if (onError != null)
                 {
@@ -193,7 +193,7 @@ public class PGGameSparksManager : MonoBehaviour
             if (response.HasErrors)
             {
                 Debug.Log("Match error" + response.Errors.JSON);
-                Logss("GSM| MatchMaking Error \n" + response.Errors.JSON);
+                Log("GSM| MatchMaking Error \n" + response.Errors.JSON);
 
                 if (onError != null)
                 {
@@ -236,7 +236,7 @@ public class PGGameSparksManager : MonoBehaviour
             if (response.HasErrors)
             {
                 Debug.Log("Match error" + response.Errors.JSON);
-                Logss("GSM| MatchMaking Error \n" + response.Errors.JSON);
+                Log("GSM| MatchMaking Error \n" + response.Errors.JSON);
 
                 if (onError != null)
                 {
@@ -250,7 +250,7 @@ public class PGGameSparksManager : MonoBehaviour
     public void StartNewRTSession(RTSessionInfo _info, Action callback)
     {
 
-        Logss("GSM| Creating New RT Session Instance...");
+        Log("GSM| Creating New RT Session Instance...");
         if (uiManager == null)
         {
             return;
@@ -383,7 +383,7 @@ public class PGGameSparksManager : MonoBehaviour
 
     private void OnPlayerDisconnected(int _peerId)
     {
-        Logss("GSM| Player" + _peerId + "Disconnected.");
+        Log("GSM| Player" + _peerId + "Disconnected.");
         uiManager.showWaitingdia(_peerId);
     }
 
@@ -391,7 +391,7 @@ public class PGGameSparksManager : MonoBehaviour
     {
         if (_isReady)
         {
-            Logss("GSM| RT Session Connected...");
+            Log("GSM| RT Session Connected...");
 			   Time.timeScale = 1;
 			Debug.Log("connected player");
             string name = "Guest_0001";
@@ -446,7 +446,7 @@ public class PGGameSparksManager : MonoBehaviour
         {
             data.SetInt(1, GetMyPeerId());
             data.SetString(2, name);
-            Logss("puck_name" + name);
+            Log("puck_name" + name);
             data.SetInt(3, dice);
             data.SetInt(4, diceCount);
             data.SetInt(5, index);
@@ -501,7 +501,7 @@ public class PGGameSparksManager : MonoBehaviour
     }
 	
 	
-	public void nextTurn2(int peerId, Vector3[] puckPos, Vector2 pottedCount)
+	public void nextTurnRcvd(int peerId, Vector3[] puckPos, Vector2 pottedCount)
     {
         using (RTData data = RTData.Get())
         {
@@ -512,7 +512,7 @@ public class PGGameSparksManager : MonoBehaviour
             data.SetVector3(4, puckPos[2]);
             data.SetVector3(5, puckPos[3]);
             data.SetVector2(6, pottedCount);
-			Logss(currentPeerr+"");
+			Log(currentPeerr+"");
 			
             if (GetRTSession() != null)
                 GetRTSession().SendData(130, GameSparks.RT.GameSparksRT.DeliveryIntent.RELIABLE, data);
@@ -595,13 +595,13 @@ public class PGGameSparksManager : MonoBehaviour
 
                 if (GetMyPeerId() == 1)
                 {
-                    Logss("My color is  " + _packet.Data.GetInt(1) + "  peer id  " + GetMyPeerId());
+                    Log("My color is  " + _packet.Data.GetInt(1) + "  peer id  " + GetMyPeerId());
                     my = 0;
                     opo = 2;
                 }
                 else
                 {
-                    Logss("My color is  " + _packet.Data.GetInt(2) + "  peer id  " + GetMyPeerId());
+                    Log("My color is  " + _packet.Data.GetInt(2) + "  peer id  " + GetMyPeerId());
                     my = 2;
                     opo = 0;
                 }
@@ -626,8 +626,8 @@ public class PGGameSparksManager : MonoBehaviour
 				nextTurnPos[1]=_packet.Data.GetVector3(3).Value;
 				nextTurnPos[2]=_packet.Data.GetVector3(4).Value;
 				nextTurnPos[3]=_packet.Data.GetVector3(5).Value;
-                nextTurn2(_packet.Data.GetInt(1).Value,uiManager.GM.GetComponent<player_sc>().getPuckPos(),uiManager.GM.GetComponent<player_sc>().getPottedCount());
-                uiManager.GM.GetComponent<player_sc>().playeNextTurn(_packet.Data.GetInt(1).Value, nextTurnPos, _packet.Data.GetVector2(6).Value);
+                nextTurnRcvd(_packet.Data.GetInt(1).Value,uiManager.GM.GetComponent<player_sc>().getPuckPos(),uiManager.GM.GetComponent<player_sc>().getPottedCount());
+                uiManager.GM.GetComponent<player_sc>().playNextTurn(_packet.Data.GetInt(1).Value, nextTurnPos, _packet.Data.GetVector2(6).Value);
 
                 break;
             case 130:

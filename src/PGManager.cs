@@ -172,7 +172,7 @@ public class PGManager : MonoBehaviour
             {
                 SyncTimeFinished = false;
             }
-            PGGameSparksManager.Instance.Logss("GS not available. Probably Internet is gone.");
+            PGGameSparksManager.Instance.Log("GS not available. Probably Internet is gone.");
         }
     }
 
@@ -225,7 +225,7 @@ public class PGManager : MonoBehaviour
             {
                 SyncTimeFinished = false;
             }
-            PGGameSparksManager.Instance.Logss("GS not available. Probably Internet is gone.");
+            PGGameSparksManager.Instance.Log("GS not available. Probably Internet is gone.");
         }
     }
 
@@ -303,11 +303,11 @@ public class PGManager : MonoBehaviour
     {
         if (gameObject.activeSelf )
         {
-            PGGameSparksManager.Instance.Logss("Match Found!...");
+            PGGameSparksManager.Instance.Log("Match Found!...");
 
             StringBuilder str=new StringBuilder();
           
-            PGGameSparksManager.Instance.Logss(str.ToString());
+            PGGameSparksManager.Instance.Log(str.ToString());
 
             PGGameSparksManager.Instance.matchFoundMessage = _message;
 
@@ -324,7 +324,7 @@ public class PGManager : MonoBehaviour
         {
             WWW www = new WWW(url);
             yield return www;
-            PGGameSparksManager.Instance.Logss("kk  " + url);
+            PGGameSparksManager.Instance.Log("kk  " + url);
             profile.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
         }
     }

@@ -439,7 +439,7 @@ public class player_sc : MonoBehaviour {
 											return arrayOfPiecesPos;
 	}
 
-	public void playeNextTurn(int curentPeer, Vector3[] puckPos, Vector2 pottedCount)
+	public void playNextTurn(int currentPeer, Vector3[] puckPos, Vector2 pottedCount)
 	{
 		uiManager.hideWaitingdia();
 
@@ -474,12 +474,12 @@ public class player_sc : MonoBehaviour {
 
                     timer = 0;
 
-                    if(curentPeer == PGGameSparksManager.Instance.GetMyPeerId())
+                    if(currentPeer == PGGameSparksManager.Instance.GetMyPeerId())
                         if (MyPref.getVib()) Handheld.Vibrate();
 
 		                    // Peer 1 maps to seat 0 and any other peer to seat 2. These two seats
 		                    // are the only ones used online.
-		                    if(curentPeer == 1)
+		                    if(currentPeer == 1)
 		                        newGenIndex = 0;
 		                    else
 		                        newGenIndex = 2;
@@ -488,7 +488,7 @@ public class player_sc : MonoBehaviour {
 		                    // Positions are applied only when the incoming turn belongs to this
 		                    // device. In that case the data describes the other seat's last move:
 		                    // seat 0 reads x and seat 2 reads y.
-		                    if(curentPeer == PGGameSparksManager.Instance.GetMyPeerId())
+		                    if(currentPeer == PGGameSparksManager.Instance.GetMyPeerId())
 		                    {
 
 		                        if(newGenIndex == 2)
@@ -593,7 +593,7 @@ public class player_sc : MonoBehaviour {
 
         // The current peer is stored only after the board is applied, so the timeout check in
         // Update compares against the new owner from here on.
-        PGGameSparksManager.Instance.currentPeerr =curentPeer;
+        PGGameSparksManager.Instance.currentPeerr =currentPeer;
 
         playerProgress = playerHandle.strike;
 
@@ -607,11 +607,11 @@ public class player_sc : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This body matches playeNextTurn apart from logging. It handles an incoming turn message: it
+	/// This body matches playNextTurn apart from logging. It handles an incoming turn message: it
 	/// clears both seats' dice, applies the sender's piece state and passes control to the seat
-	/// mapped from curentPeer.
+	/// mapped from currentPeer.
 	/// </summary>
-	public void setMyTurn(int curentPeer, Vector3[] puckPos, Vector2 pottedCount)
+	public void setMyTurn(int currentPeer, Vector3[] puckPos, Vector2 pottedCount)
 	{
 		uiManager.hideWaitingdia();
 
@@ -646,17 +646,17 @@ public class player_sc : MonoBehaviour {
 
                     timer = 0;
 
-					Debug.Log(curentPeer + "  " + PGGameSparksManager.Instance.GetMyPeerId());
-                    if(curentPeer == PGGameSparksManager.Instance.GetMyPeerId())
+					Debug.Log(currentPeer + "  " + PGGameSparksManager.Instance.GetMyPeerId());
+                    if(currentPeer == PGGameSparksManager.Instance.GetMyPeerId())
                         if (MyPref.getVib()) Handheld.Vibrate();
 
-		                    if(curentPeer == 1)
+		                    if(currentPeer == 1)
 		                        newGenIndex = 0;
 		                    else
 		                        newGenIndex = 2;
 
 
-		                    if(curentPeer == PGGameSparksManager.Instance.GetMyPeerId())
+		                    if(currentPeer == PGGameSparksManager.Instance.GetMyPeerId())
 		                    {
 
 		                        if(newGenIndex == 2)
@@ -741,7 +741,7 @@ public class player_sc : MonoBehaviour {
 		                    }
 
 
-        PGGameSparksManager.Instance.currentPeerr =curentPeer;
+        PGGameSparksManager.Instance.currentPeerr =currentPeer;
 
         playerProgress = playerHandle.strike;
 
