@@ -359,7 +359,6 @@ public class PGGameSparksManager : MonoBehaviour
 
     public void setColor(string name)
     {
-        string ss = string.Empty;
         using (RTData data = RTData.Get())
         {
             data.SetInt(1, 0);
@@ -774,15 +773,12 @@ public class PGGameSparksManager : MonoBehaviour
 
     public int SecondsElapsed(int t1)
     {
-        int sec = Current() - t1;
-        return Mathf.Abs(sec);
+        return Mathf.Abs(Current() - t1);
     }
 
     public int Current()
     {
-        DateTime Date1 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        int t = (int)(System.DateTime.UtcNow - Date1).TotalSeconds;
-        return t;
+        return (int)(DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds;
 
     }
 

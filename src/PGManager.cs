@@ -7,7 +7,6 @@ using GameSparks.Core;
 using System.Collections;
 using System;
 using System.Linq;
-using System.Text;
 
 public class PGManager : MonoBehaviour
 {
@@ -64,8 +63,6 @@ public class PGManager : MonoBehaviour
                         GSEnumerable<ListGameFriendsResponse._Player> friends = response.Friends;
                       
                         Debug.Log(friends.Count());
-
-                        GSData scriptData = response.ScriptData;
                     });
                 }
             });
@@ -80,7 +77,7 @@ public class PGManager : MonoBehaviour
         Instance = this;
 
         initialSleepTime = Screen.sleepTimeout;
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         Input.multiTouchEnabled = false;
     }
@@ -305,10 +302,6 @@ public class PGManager : MonoBehaviour
         {
             PGGameSparksManager.Instance.Log("Match Found!...");
 
-            StringBuilder str=new StringBuilder();
-          
-            PGGameSparksManager.Instance.Log(str.ToString());
-
             PGGameSparksManager.Instance.matchFoundMessage = _message;
 
             tempRTSessionInfo = new RTSessionInfo(_message);
@@ -388,7 +381,7 @@ public class PGManager : MonoBehaviour
         }
         else
         {
-            Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
         }
     }
 

@@ -949,7 +949,7 @@ public class player_sc : MonoBehaviour {
 
 		Time.timeScale = 1;
 
-		for(int i =0 ;i < 4;i++)
+		for(int i =0 ;i < MaxPlayer;i++)
 		{
 			Players[i].reset();
 
