@@ -116,8 +116,6 @@ public class GameServerAPI : MonoBehaviour
         if (www.error == null)
         {
             results = www.text;
-            onComplete();
-            loading.SetActive(false);
         }
         else
         {
@@ -125,8 +123,8 @@ public class GameServerAPI : MonoBehaviour
             Debug.Log("end error");
             // The caller gets a failed status, so it takes down its own marker too.
             results = "{\"status\":\"0\"}";
-            onComplete();
-            loading.SetActive(false);
         }
+        onComplete();
+        loading.SetActive(false);
     }
 }
